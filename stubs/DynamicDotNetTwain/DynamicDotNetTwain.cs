@@ -14,7 +14,7 @@ using Dynamsoft.DotNet.TWAIN.WebCamera;
 
 namespace Dynamsoft.DotNet.TWAIN.Enums
 {
-    public enum EnumSupportedDeviceType { SDT_TWAIN, SDT_WEBCAM, SDT_ALL }
+    public enum EnumSupportedDeviceType { SDT_ALL }
 }
 
 namespace Dynamsoft.DotNet.TWAIN.WebCamera
