@@ -29,14 +29,15 @@ namespace UnInstallUI {
                 string assemblyDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string modalizerPath = Path.Combine(assemblyDirectory, "MODALIZERPLUS.exe");
 
-                Process process = new Process();
-                process.StartInfo = new ProcessStartInfo(modalizerPath, "-u");
-                process.Start();
-                // ExitCode can be read only once the process has exited, so this blocks until the
-                // tool closes.
-                process.WaitForExit();
+                using (Process process = new Process()) {
+                    process.StartInfo = new ProcessStartInfo(modalizerPath, "-u");
+                    process.Start();
+                    // ExitCode can be read only once the process has exited, so this blocks until the
+                    // tool closes.
+                    process.WaitForExit();
 
-                ModalizerExitCode = process.ExitCode;
+                    ModalizerExitCode = process.ExitCode;
+                }
             } catch (Exception ex) {
                 MessageBox.Show(ex.Message);
             } finally {
