@@ -56,9 +56,9 @@ namespace TWAINAcquisition
         /// <summary>
         /// These inputs are accepted for the interface and discarded.
         /// </summary>
-        public object InputPatientInfo { set => _ = value; }
-        public string InputFolder { set => _ = value; }
-        public string PathToExternalExecutable { set => _ = value; }
+        public object InputPatientInfo { set { } }
+        public string InputFolder { set { } }
+        public string PathToExternalExecutable { set { } }
 
         /// <summary>
         /// The getter does not check for null while the setter does; the constructor always creates
