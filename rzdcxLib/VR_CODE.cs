@@ -6,10 +6,8 @@ namespace rzdcxLib {
     /// </summary>
     [System.Runtime.InteropServices.TypeIdentifier("17065994-85b5-4d8d-adc5-8402d27ee5c8", "rzdcxLib.VR_CODE")]
     public enum VR_CODE {
-        /// <summary>
-        /// Members take implicit values from zero in declaration order, so inserting, removing or
-        /// reordering any entry shifts every later value.
-        /// </summary>
+        // Members take implicit values from zero in declaration order, so inserting, removing or
+        // reordering any entry shifts every later value.
         VR_CODE_AE,
         VR_CODE_AS,
         VR_CODE_AT,
